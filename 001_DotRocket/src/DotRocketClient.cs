@@ -29,26 +29,32 @@ internal class Callbacks
 
 internal class Module1
 {
+    [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sync_device* sync_create_device(sbyte* p0);
 
+    [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void sync_destroy_device(sync_device* p0);
 
+    [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe float sync_get_val(sync_track* p0, double p1);
 
+    [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int sync_update(sync_device* p0, int p1, sync_cb* p2, void* p3);
 
+    [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sync_track* sync_get_track(sync_device* p0, sbyte* p1);
 
+    [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int sync_connect(sync_device* p0, sbyte* p1, ushort p2);

@@ -80,6 +80,14 @@ namespace DotRocket
             return conRet == 0;
         }
 
+        public unsafe override bool Update(int row)
+        {
+            // The static callbacks act on whichever device is set here.
+            Callbacks.DeviceCurrenltyBeingProcessed = this;
+            sync_cb cb = sync_cb.Module1Callbacks;
+            return Module1.sync_update(device, row, &cb, null) == 0;
+        }
+
         public sealed override void Dispose()
         {
             Dispose(true);

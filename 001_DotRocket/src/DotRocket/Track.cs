@@ -1,0 +1,7 @@
+namespace DotRocket
+{
+    public abstract class Track
+    {
+        public abstract float GetValue(double row);
+    }
+}

@@ -1,4 +1,5 @@
 using System.Linq;
+using Jolt.Data;
 using SlimDX;
 using SlimDX.D3DCompiler;
 using SlimDX.Direct3D11;

@@ -82,8 +82,8 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 			// scene camera.
 			ShaderConstants.View = Matrix.Identity;
 			ShaderConstants.Projection = Matrix.Identity;
-			// Saved with isGlobal false, so only this effect's constants take these matrices.
-			ShaderConstants.Save(e, isGlobal: false);
+			// Saved with autoProject false, so the identity projection set above is kept.
+			ShaderConstants.Save(e, autoProject: false);
 
 			var p = e.GetTechniqueByIndex(0).GetPassByIndex(0);
 

@@ -48,7 +48,7 @@ namespace Jolt.Demo.DistortedMemories.Scenes
                 effect.GetVariableByName("Texture0").AsResource().SetResource(textureview);
 
                 ShaderConstants.World = model.CreateWorldMatrix(dtime);
-                ShaderConstants.Save(effect, broadcast: true);
+                ShaderConstants.Save(effect, autoProject: true);
 
                 context.InputAssembler.InputLayout = model.GetInputLayout(pass.Description.Signature);
                 context.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;

@@ -21,9 +21,7 @@ namespace Un4seen.Bass
 
     public enum BASSActive
     {
-        BASS_ACTIVE_STOPPED = 0,
         BASS_ACTIVE_PLAYING = 1,
-        BASS_ACTIVE_STALLED = 2,
         BASS_ACTIVE_PAUSED = 3,
     }
 
@@ -36,7 +34,6 @@ namespace Un4seen.Bass
         {
             public readonly Stopwatch Clock = new Stopwatch();
             public double Start;
-            public bool Played;
         }
 
         private static readonly Dictionary<int, Channel> Channels = new Dictionary<int, Channel>();
@@ -72,7 +69,6 @@ namespace Un4seen.Bass
                 channel.Clock.Reset();
             }
 
-            channel.Played = true;
             channel.Clock.Start();
             return true;
         }
@@ -85,13 +81,7 @@ namespace Un4seen.Bass
 
         public static BASSActive BASS_ChannelIsActive(int handle)
         {
-            var channel = Channels[handle];
-            if (channel.Clock.IsRunning)
-            {
-                return BASSActive.BASS_ACTIVE_PLAYING;
-            }
-
-            return channel.Played ? BASSActive.BASS_ACTIVE_PAUSED : BASSActive.BASS_ACTIVE_STOPPED;
+            return Channels[handle].Clock.IsRunning ? BASSActive.BASS_ACTIVE_PLAYING : BASSActive.BASS_ACTIVE_PAUSED;
         }
 
         public static long BASS_ChannelGetPosition(int handle)

@@ -134,6 +134,7 @@ namespace Jolt.Tests
                     Assert.Equal(2f, offline.GetTrack("p").GetValue(5), 4);
                     Assert.Equal(2.5f, offline.GetTrack("p").GetValue(99), 4);
                     Assert.Equal(-3f, offline.GetTrack("q").GetValue(0), 4);
+                    offline.Dispose(); // and once more at the end of using
                 }
             }
             finally

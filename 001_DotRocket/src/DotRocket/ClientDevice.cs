@@ -15,16 +15,16 @@ namespace DotRocket
 
         public unsafe ClientDevice(string name)
         {
-            // The unmanaged copy of the name is not freed here, unlike in GetTrack and Connect.
             sbyte* name_ = (sbyte*)(Marshal.StringToHGlobalAnsi(name)).ToPointer();
 
             device = Module1.sync_create_device(name_);
+            Marshal.FreeHGlobal((IntPtr)name_);
             tracks = new System.Collections.Generic.Dictionary<string, Track>();
         }
 
         /// <summary>
-        /// Dispose and the finalizer both end in sync_destroy_device, and nothing clears the
-        /// pointer afterwards.
+        /// Dispose and the finalizer both end in sync_destroy_device; the pointer is cleared
+        /// afterwards, so a second call destroys nothing.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -50,7 +50,10 @@ namespace DotRocket
 
         unsafe private void finalize()
         {
+            if (device == null)
+                return;
             Module1.sync_destroy_device(device);
+            device = null;
         }
 
         public unsafe override Track GetTrack(string name)

@@ -259,7 +259,7 @@ namespace Jolt.Demo.DistortedMemories
                 Engine.Instance.Rocket.Update(dtime);
                 int r = Engine.Instance.Rocket.RowIndex;                 //Current rocket row
                 var time = (float)dtime;                    //Current shader time
-                double beat = 60.0d * dtime / bpm;       //Beat ticker
+                double beat = dtime * bpm / 60.0d;       //Beat ticker
                 float fracTime = JoltRocketClient.ConvertTimeToRow(dtime); //Non-integer row offset
                 
                 //Render
@@ -345,8 +345,8 @@ namespace Jolt.Demo.DistortedMemories
                     {
                         var techniquePass = effect.GetTechniqueByIndex(0).GetPassByIndex(2);
                         effect.GetVariableByName("FlexOffset").AsScalar().Set((uint)i);
-                        techniquePass.Apply(context);
                         effect.GetVariableByName("ReadCells").AsResource().SetResource(fluxBufferSRV);
+                        techniquePass.Apply(context);
                         context.OutputMerger.DepthStencilState = depthBuffer.State;
                         context.InputAssembler.PrimitiveTopology = PrimitiveTopology.PointList;
                         context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(model.Buffer, model.VertexSize, 0));
@@ -379,11 +379,11 @@ namespace Jolt.Demo.DistortedMemories
                     var effect = effects.Cubes;
                     var model = cubeFieldModel;
                     var techniquePass = effect.GetTechniqueByIndex(0).GetPassByIndex(0);
-                    techniquePass.Apply(context);
 
                     effect.GetVariableByName("Time").AsScalar().Set((float)dtime);
                     ShaderConstants.World = model.CreateWorldMatrix(dtime);
                     ShaderConstants.Save(effect);
+                    techniquePass.Apply(context);
                     context.OutputMerger.DepthStencilState = depthBuffer.State;
 
                     context.Draw(4096, 0);

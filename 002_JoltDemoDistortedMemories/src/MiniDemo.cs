@@ -26,12 +26,12 @@ namespace Jolt.Demo.DistortedMemories
             using (var textfont = new System.Drawing.Font("Arial", 12))
             using (var biggerfont = new System.Drawing.Font("Arial", 20))
             using (var largerfont = new System.Drawing.Font("Arial", 32))
+            using (var format = System.Drawing.StringFormat.GenericTypographic)
             {
                 int W = bitmap.Width, H = bitmap.Height;
                 var rectf = new System.Drawing.RectangleF(0, 0, W, H);
                 var rect = new System.Drawing.Rectangle(0, 0, W, H);
 
-                var format = System.Drawing.StringFormat.GenericTypographic;
                 format.Alignment = System.Drawing.StringAlignment.Center;
                 format.LineAlignment = System.Drawing.StringAlignment.Center;
 
@@ -92,9 +92,9 @@ namespace Jolt.Demo.DistortedMemories
                     // Progress 0..1 across rows 3072 to 3136 drives three lines sweeping across
                     // the bitmap.
                     var a = Scalar.AntiLerp(3072, 3136, row);
-                    g.DrawLine(System.Drawing.Pens.White, 800 * a, 0, 800 * a, W);
-                    g.DrawLine(System.Drawing.Pens.White, 400 - 800 * a, 0, 400 - 800 * a, W);
-                    g.DrawLine(System.Drawing.Pens.White, 0, 200 * a, H, 200 * a);
+                    g.DrawLine(System.Drawing.Pens.White, 800 * a, 0, 800 * a, H);
+                    g.DrawLine(System.Drawing.Pens.White, 400 - 800 * a, 0, 400 - 800 * a, H);
+                    g.DrawLine(System.Drawing.Pens.White, 0, 200 * a, W, 200 * a);
                 }
                 if (3136 <= row && row < 3200) // jolt country
                 {

@@ -91,6 +91,22 @@ namespace Jolt.Tests
         }
 
         [Fact]
+        public void CubeAndPrismFacesAreOutermostAlongTheirNormals()
+        {
+            void AssertOutermost(Vector3[] positions, Vector3[] normals)
+            {
+                float Dot(Vector3 a, Vector3 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+                Assert.Equal(positions.Length, normals.Length);
+                for (var i = 0; i < positions.Length; i++)
+                    Assert.Equal(positions.Max(p => Dot(p, normals[i])), Dot(positions[i], normals[i]), 4);
+            }
+
+            AssertOutermost(BasicShapes.CreateCubePositions().Select(v => v.XYZ()).ToArray(),
+                BasicShapes.CreateCubeNormals().Select(v => v.XYZ()).ToArray());
+            AssertOutermost(Prism.CreatePositions(6), Prism.CreateNormals(6));
+        }
+
+        [Fact]
         public void JoltBitmapPixelsReachTheTexture()
         {
             using (var bitmap = new JoltBitmap(8, 4))

@@ -45,9 +45,9 @@ namespace Jolt.Demo.DistortedMemories.Models
 			var normals = new[]
 			{
 				Vector4.UnitZ,
-				-Vector4.UnitX,
-				-Vector4.UnitZ, 
 				Vector4.UnitX,
+				-Vector4.UnitZ, 
+				-Vector4.UnitX,
 				-Vector4.UnitY,
 				Vector4.UnitY,
 			};

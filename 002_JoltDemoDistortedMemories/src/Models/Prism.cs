@@ -69,10 +69,11 @@ namespace Jolt.Demo.DistortedMemories.Models
 
         public static Vector3[] CreateNormals(int sideCount)
         {
-            // Normals point at the middle of each edge, (i + 0.5) steps.
+            // Normals point at the middle of each side: the rectangle's 90 degrees turned by the
+            // (i + 0.5) steps of CreatePositions.
             var angles = Enumerable
                 .Range(0, sideCount)
-                .Select(i => (float)(2 * Math.PI * (i + .5) / sideCount))
+                .Select(i => (float)(2 * Math.PI * (i + .5) / sideCount + Math.PI / 2))
                 .ToArray();
 
             var top = Enumerable.Repeat(Vector3.UnitZ, 3*sideCount);

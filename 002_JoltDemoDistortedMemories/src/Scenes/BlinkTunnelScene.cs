@@ -32,12 +32,12 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 
 			var p = e.GetTechniqueByIndex(0).GetPassByIndex(0);
 
-			p.Apply(context);
-
 			e.GetVariableByName("Texture0").AsResource().SetResource(textureRV);
 
 			ShaderConstants.World = model.CreateWorldMatrix(dtime);
 			ShaderConstants.Save(e);
+
+			p.Apply(context);
 
 			context.InputAssembler.InputLayout = model.GetInputLayout(p.Description.Signature);
 			context.OutputMerger.DepthStencilState = depthBuffer.State;

@@ -50,8 +50,6 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 				float value = Engine.Instance.Rocket.GetValue("Blink" + channel);
 				var p = _effect.GetTechniqueByIndex(0).GetPassByIndex(0);
 
-				p.Apply(context);
-
 				context.InputAssembler.InputLayout = model.GetInputLayout(p.Description.Signature);
 				context.InputAssembler.PrimitiveTopology = PrimitiveTopology.LineList;
 				context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(model.Buffer, model.VertexSize, 0));
@@ -61,6 +59,7 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 				// past the base colour.
 				ShaderConstants.Colors[0] = value * _colors[channel];
 				ShaderConstants.Save(_effect);
+				p.Apply(context);
 
 				context.Draw(model.VertexCount, 0);
 			}

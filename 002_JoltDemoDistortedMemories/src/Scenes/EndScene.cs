@@ -57,11 +57,11 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 
 			var p2 = e2.GetTechniqueByIndex(0).GetPassByIndex(0);
 
-			p2.Apply(context);
-
 			// The backdrop is drawn first, so the text is drawn over it.
 			ShaderConstants.World = _backLightModel.CreateWorldMatrix(lerp);
 			ShaderConstants.Save(e2);
+
+			p2.Apply(context);
 
 			context.InputAssembler.InputLayout = _backLightModel.GetInputLayout(p2.Description.Signature);
 			context.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;

@@ -42,13 +42,12 @@ namespace Jolt.Demo.DistortedMemories.Scenes
                 var technique = effect.GetTechniqueByIndex(0);
                 var pass = technique.GetPassByIndex(0);
 
-                // Resource and constants are set after the pass is applied; the shown order is
-                // kept as is.
-                pass.Apply(context);
+                // Resource and constants are set before the pass is applied, which commits them.
                 effect.GetVariableByName("Texture0").AsResource().SetResource(textureview);
 
                 ShaderConstants.World = model.CreateWorldMatrix(dtime);
                 ShaderConstants.Save(effect, autoProject: true);
+                pass.Apply(context);
 
                 context.InputAssembler.InputLayout = model.GetInputLayout(pass.Description.Signature);
                 context.InputAssembler.PrimitiveTopology = SlimDX.Direct3D11.PrimitiveTopology.TriangleList;

@@ -63,13 +63,12 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 			// HILL
 			var hillModel = _hillModel;
 			var effect = _effect;
-			// The pass is applied before the constants are saved; the hill draw relies on the
-			// state this pass sets.
+			// The pass is applied after the constants are saved, so the hill draw gets them.
 			var pass = effect.GetTechniqueByIndex(0).GetPassByIndex(0);
-			pass.Apply(context);
 
 			ShaderConstants.World = hillModel.CreateWorldMatrix(dtime);
 			ShaderConstants.Save(effect, true);
+			pass.Apply(context);
 
 			context.InputAssembler.InputLayout = hillModel.GetInputLayout(pass.Description.Signature);
 			context.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;

@@ -80,9 +80,9 @@ namespace SlimDX
             return new Vector3(v.X, v.Y, v.Z);
         }
 
-        internal static float Dot(Vector3 left, Vector3 right) => left.X * right.X + left.Y * right.Y + left.Z * right.Z;
+        public static float Dot(Vector3 left, Vector3 right) => left.X * right.X + left.Y * right.Y + left.Z * right.Z;
 
-        internal static Vector3 Cross(Vector3 left, Vector3 right) => new Vector3(
+        public static Vector3 Cross(Vector3 left, Vector3 right) => new Vector3(
             left.Y * right.Z - left.Z * right.Y,
             left.Z * right.X - left.X * right.Z,
             left.X * right.Y - left.Y * right.X);

@@ -57,8 +57,7 @@ namespace Jolt.Tests
                 // Away from the poles the normal at the same index lies along the radius.
                 if (Math.Abs(position.Z) < 99.9)
                 {
-                    var n = v.Normal;
-                    Assert.True(Math.Abs(n.X * position.X + n.Y * position.Y + n.Z * position.Z) / 100 > 0.95);
+                    Assert.True(Math.Abs(Vector3.Dot(v.Normal.XYZ(), position)) / 100 > 0.95);
                 }
             }
         }
@@ -95,10 +94,9 @@ namespace Jolt.Tests
         {
             void AssertOutermost(Vector3[] positions, Vector3[] normals)
             {
-                float Dot(Vector3 a, Vector3 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
                 Assert.Equal(positions.Length, normals.Length);
                 for (var i = 0; i < positions.Length; i++)
-                    Assert.Equal(positions.Max(p => Dot(p, normals[i])), Dot(positions[i], normals[i]), 4);
+                    Assert.Equal(positions.Max(p => Vector3.Dot(p, normals[i])), Vector3.Dot(positions[i], normals[i]), 4);
             }
 
             AssertOutermost(BasicShapes.CreateCubePositions().Select(v => v.XYZ()).ToArray(),

@@ -69,9 +69,7 @@ namespace Jolt.Data
             {
                 var du = this[Math.Min(x + 1, Width - 1), y] - this[Math.Max(x - 1, 0), y];
                 var dv = this[x, Math.Min(y + 1, Height - 1)] - this[x, Math.Max(y - 1, 0)];
-                var normal = new Vector3(du.Y * dv.Z - du.Z * dv.Y, du.Z * dv.X - du.X * dv.Z, du.X * dv.Y - du.Y * dv.X);
-                var length = Vector3.Distance(normal, Vector3.Zero);
-                return length > 0 ? new Vector4((1 / length) * normal, 0) : Vector4.Zero;
+                return new Vector4(Vector3.Normalize(Vector3.Cross(du.XYZ(), dv.XYZ())), 0);
             });
         }
 

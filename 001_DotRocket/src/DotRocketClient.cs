@@ -14,7 +14,7 @@ internal class ClientTrack : DotRocket.Track
 
         public unsafe override Single GetValue(Double time)
         {
-            return Module1.sync_get_val(track, time);
+            return NativeMethods.sync_get_val(track, time);
         }
 }
 
@@ -24,56 +24,56 @@ internal class Callbacks
     /// The static callbacks below read this field and ignore their arg, so it must point at the
     /// right device before any native call that can invoke them.
     /// </summary>
-    public static DotRocket.Device DeviceCurrenltyBeingProcessed = null;
+    public static DotRocket.Device DeviceCurrentlyBeingProcessed = null;
 }
 
-internal class Module1
+internal class NativeMethods
 {
     [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sync_device* sync_create_device(sbyte* p0);
+    internal static extern unsafe sync_device* sync_create_device(sbyte* name);
 
     [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void sync_destroy_device(sync_device* p0);
+    internal static extern unsafe void sync_destroy_device(sync_device* device);
 
     [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe float sync_get_val(sync_track* p0, double p1);
+    internal static extern unsafe float sync_get_val(sync_track* track, double row);
 
     [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int sync_update(sync_device* p0, int p1, sync_cb* p2, void* p3);
+    internal static extern unsafe int sync_update(sync_device* device, int row, sync_cb* callbacks, void* argument);
 
     [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sync_track* sync_get_track(sync_device* p0, sbyte* p1);
+    internal static extern unsafe sync_track* sync_get_track(sync_device* device, sbyte* name);
 
     [DllImport("rocket")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int sync_connect(sync_device* p0, sbyte* p1, ushort p2);
+    internal static extern unsafe int sync_connect(sync_device* device, sbyte* host, ushort port);
 
-    internal unsafe static void cb_pause(void* arg, int row)
+    internal unsafe static void cb_pause(void* arg, int flag)
     {
-                // Any nonzero row becomes true, so pause is requested for every value except 0.
-                Callbacks.DeviceCurrenltyBeingProcessed.Pause(Convert.ToBoolean(row == 0 ? 0 : 1));
+                // Any nonzero flag pauses; 0 plays.
+                Callbacks.DeviceCurrentlyBeingProcessed.Pause(flag != 0);
     }
 
     internal unsafe static void cb_set_row(void* arg, int row)
     {
-                Callbacks.DeviceCurrenltyBeingProcessed.SetRow(row);
+                Callbacks.DeviceCurrentlyBeingProcessed.SetRow(row);
     }
 
     internal unsafe static int cb_is_playing(void* arg)
     {
         // The bool is mapped to the int the native side expects: 1 while playing, 0 otherwise.
-        return Callbacks.DeviceCurrenltyBeingProcessed.IsPlaying() ? 1 : 0;
+        return Callbacks.DeviceCurrentlyBeingProcessed.IsPlaying() ? 1 : 0;
     }
 
     }

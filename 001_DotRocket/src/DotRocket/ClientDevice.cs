@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using DotRocket;
 
 namespace DotRocket
 {
@@ -17,7 +16,7 @@ namespace DotRocket
         {
             sbyte* name_ = (sbyte*)(Marshal.StringToHGlobalAnsi(name)).ToPointer();
 
-            device = Module1.sync_create_device(name_);
+            device = NativeMethods.sync_create_device(name_);
             Marshal.FreeHGlobal((IntPtr)name_);
             tracks = new System.Collections.Generic.Dictionary<string, Track>();
         }
@@ -52,7 +51,7 @@ namespace DotRocket
         {
             if (device == null)
                 return;
-            Module1.sync_destroy_device(device);
+            NativeMethods.sync_destroy_device(device);
             device = null;
         }
 
@@ -64,7 +63,7 @@ namespace DotRocket
             if (!tracks.TryGetValue(name, out track))
             {
                 sbyte* name_ = (sbyte*)(Marshal.StringToHGlobalAnsi(name)).ToPointer();
-                track = new ClientTrack(Module1.sync_get_track(device, name_));
+                track = new ClientTrack(NativeMethods.sync_get_track(device, name_));
                 // Freed right after the native call, so the native side must not keep the name
                 // pointer.
                 Marshal.FreeHGlobal((IntPtr)name_);
@@ -77,7 +76,7 @@ namespace DotRocket
         public unsafe override bool Connect(string host, ushort port)
         {
             sbyte* host_ = (sbyte*)(Marshal.StringToHGlobalAnsi(host)).ToPointer();
-            int conRet = Module1.sync_connect(device, host_, port);
+            int conRet = NativeMethods.sync_connect(device, host_, port);
             Marshal.FreeHGlobal((IntPtr)host_);
             // The native call returns 0 on success; any other value is reported as false.
             return conRet == 0;
@@ -86,9 +85,9 @@ namespace DotRocket
         public unsafe override bool Update(int row)
         {
             // The static callbacks act on whichever device is set here.
-            Callbacks.DeviceCurrenltyBeingProcessed = this;
-            sync_cb cb = sync_cb.Module1Callbacks;
-            return Module1.sync_update(device, row, &cb, null) == 0;
+            Callbacks.DeviceCurrentlyBeingProcessed = this;
+            sync_cb cb = sync_cb.Default;
+            return NativeMethods.sync_update(device, row, &cb, null) == 0;
         }
 
         public sealed override void Dispose()

@@ -17,15 +17,15 @@ internal struct sync_track
 [StructLayout(LayoutKind.Sequential)]
 internal unsafe struct sync_cb
 {
-    internal delegate void RowCallback(void* arg, int row);
+    internal delegate void IntCallback(void* arg, int value);
     internal delegate int IsPlayingCallback(void* arg);
 
     // Held in static fields so that the delegates native code calls are never collected.
-    static readonly RowCallback pauseCallback = Module1.cb_pause;
-    static readonly RowCallback setRowCallback = Module1.cb_set_row;
-    static readonly IsPlayingCallback isPlayingCallback = Module1.cb_is_playing;
+    static readonly IntCallback pauseCallback = NativeMethods.cb_pause;
+    static readonly IntCallback setRowCallback = NativeMethods.cb_set_row;
+    static readonly IsPlayingCallback isPlayingCallback = NativeMethods.cb_is_playing;
 
-    internal static readonly sync_cb Module1Callbacks = new sync_cb
+    internal static readonly sync_cb Default = new sync_cb
     {
         pause = Marshal.GetFunctionPointerForDelegate(pauseCallback),
         set_row = Marshal.GetFunctionPointerForDelegate(setRowCallback),

@@ -189,7 +189,7 @@ namespace Jolt.Demo.DistortedMemories
             var RingTunnelScene = Disposer.Add(new RingTunnelScene().Init());
 
             //Tunnels on LSD
-            var HexgonScene = Disposer.Add(new HexagonScene().Init());
+            var HexagonScene = Disposer.Add(new HexagonScene().Init());
 
             //Tunnels on side effects
             var BlinkScene = Disposer.Add(new BlinkTunnelScene().Init());
@@ -206,12 +206,12 @@ namespace Jolt.Demo.DistortedMemories
             var EndScene = Disposer.Add(new EndScene().Init());
 
             //To align the cams please excuse my shamelessness
-            RingTunnelScene.CirclePositions[0] = HexgonScene.HexagonModel.HexPositions[2080] - new Vector3(0, 0, 5.0f);
-            RingTunnelScene.CirclePositions[1] = HexgonScene.HexagonModel.HexPositions[2080] - new Vector3(0, 0, 5.0f);
-            RingTunnelScene.CirclePositions[2] = HexgonScene.HexagonModel.HexPositions[1765] - new Vector3(0, 0, 5.0f);
-            RingTunnelScene.CirclePositions[3] = HexgonScene.HexagonModel.HexPositions[2405] - new Vector3(0, 0, 5.0f);
-            RingTunnelScene.CirclePositions[4] = HexgonScene.HexagonModel.HexPositions[1755] - new Vector3(0, 0, 5.0f);
-            RingTunnelScene.CirclePositions[5] = HexgonScene.HexagonModel.HexPositions[2395] - new Vector3(0, 0, 5.0f);
+            RingTunnelScene.CirclePositions[0] = HexagonScene.HexagonModel.HexPositions[2080] - new Vector3(0, 0, 5.0f);
+            RingTunnelScene.CirclePositions[1] = HexagonScene.HexagonModel.HexPositions[2080] - new Vector3(0, 0, 5.0f);
+            RingTunnelScene.CirclePositions[2] = HexagonScene.HexagonModel.HexPositions[1765] - new Vector3(0, 0, 5.0f);
+            RingTunnelScene.CirclePositions[3] = HexagonScene.HexagonModel.HexPositions[2405] - new Vector3(0, 0, 5.0f);
+            RingTunnelScene.CirclePositions[4] = HexagonScene.HexagonModel.HexPositions[1755] - new Vector3(0, 0, 5.0f);
+            RingTunnelScene.CirclePositions[5] = HexagonScene.HexagonModel.HexPositions[2395] - new Vector3(0, 0, 5.0f);
 
             if (s.UseAudio)
             {
@@ -311,7 +311,7 @@ namespace Jolt.Demo.DistortedMemories
                     RingTunnelScene.Draw(context, r, rocket);
 
                 if (1152 <= r && r < 2176)
-                    HexgonScene.Draw(context, frameDisposer, dtime, fracTime, rocket);
+                    HexagonScene.Draw(context, frameDisposer, dtime, fracTime, rocket);
 
                 
                 if (1152 <= r && r < 2176)

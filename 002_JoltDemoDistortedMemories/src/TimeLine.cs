@@ -29,27 +29,27 @@ namespace Jolt.Demo.DistortedMemories
             // becomes 1.5, a halfway point from B to C. A negative value stays negative and always
             // falls into the first branch.
             var blend = (float)Rocket.CameraLerp % 3;
-            LookAt note;
+            LookAt lookAt;
 
             if (blend <= 1)
             {
-                note = LookAt.Lerp(a, b, blend);
+                lookAt = LookAt.Lerp(a, b, blend);
             }
             else if (blend <= 2)
             {
-                note = LookAt.Lerp(b, c, blend - 1);
+                lookAt = LookAt.Lerp(b, c, blend - 1);
             }
             else
             {
                 // From 2 to 3 the blend runs from C back to A, so the three moves form a loop with
                 // no jump at multiples of 3.
-                note = LookAt.Lerp(c, a, blend - 2);
+                lookAt = LookAt.Lerp(c, a, blend - 2);
             }
 
             // The inverse of the yaw, pitch and roll rotation is applied after the blended view,
             // so the track editor's angles turn the camera about its own eye, on top of the
             // scripted path.
-            return note.Matrix * Matrix.Invert(Matrix.RotationYawPitchRoll(Rocket.Yaw, Rocket.Pitch, Rocket.Roll));
+            return lookAt.Matrix * Matrix.Invert(Matrix.RotationYawPitchRoll(Rocket.Yaw, Rocket.Pitch, Rocket.Roll));
         }
 
         /// <summary>

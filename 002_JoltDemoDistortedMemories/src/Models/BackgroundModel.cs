@@ -31,11 +31,11 @@ namespace Jolt.Demo.DistortedMemories.Models
         {
             // Positions, normals and texture coordinates all come from the same grid, so the three
             // triangle lists line up index by index.
-            VectorGrid grid = new VectorGrid(33, 33).TranformToSphere().Transform(Matrix.Scaling(100, 100, 100));
+            VectorGrid grid = new VectorGrid(33, 33).TransformToSphere().Transform(Matrix.Scaling(100, 100, 100));
 
             Vector4[] positions = grid.ConvertToTriangleList();
             Vector4[] normals = grid.CreateNormalGrid().ConvertToTriangleList();
-            Vector4[] texCoords = grid.CreateTexureGrid().ConvertToTriangleList();
+            Vector4[] texCoords = grid.CreateTextureGrid().ConvertToTriangleList();
             // Assumes the three lists have equal length; a shorter normal or texture list would
             // throw here.
             return Enumerable.Range(0, positions.Length).Select(i => new PNTVertex()

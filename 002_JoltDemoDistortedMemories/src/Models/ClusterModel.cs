@@ -58,13 +58,13 @@ namespace Jolt.Demo.DistortedMemories.Models
 
         public override SlimDX.Matrix CreateWorldMatrix(double time)
 		{
-            float rows = (float)time;
+            float t = (float)time;
 
 			// Scaled by 3, spun mostly around Z (10 times faster than X) and pushed 35 units along
 			// Z.
 			return SlimDX.Matrix.Scaling(3, 3, 3)
-                * SlimDX.Matrix.RotationX(0.1f * rows)
-                * SlimDX.Matrix.RotationZ(1 * rows)
+                * SlimDX.Matrix.RotationX(0.1f * t)
+                * SlimDX.Matrix.RotationZ(1 * t)
                 * SlimDX.Matrix.Translation(0, 0, 35);
 		}
 	}

@@ -36,7 +36,7 @@ namespace Jolt.Demo.DistortedMemories.Models
         {
             var world = Matrix.Identity;
             // Time is converted to timeline rows so the ranges below line up with the music.
-            var time2 = JoltRocketClient.ConvertTimeToRow(time);
+            var row = JoltRocketClient.ConvertTimeToRow(time);
 
             var z = 0f;
             var y = 0f;
@@ -44,14 +44,14 @@ namespace Jolt.Demo.DistortedMemories.Models
             // Rows 1152 to 1663 fly the point from z = 30 to z = 0 while it circles with radius
             // 0.5. Rows 1664 to 2175 hold it at z = -20 on a wider circle with radius 5. Any other
             // row leaves it at the origin.
-            if (32*36 <= time2 && time2 < 1664)
+            if (32*36 <= row && row < 1664)
             {
-                var local = Scalar.AntiLerp(32*36, 1664, time2);
+                var local = Scalar.AntiLerp(32*36, 1664, row);
                 x = 0.5f*(float)Math.Cos(1.3*time);
                 y = 0.5f*(float)Math.Sin(1*time);
                 z = 30 - 30*local;
             }
-            else if (1664 <= time2 && time2 < 2176)
+            else if (1664 <= row && row < 2176)
             {
                 x = 5f * (float)Math.Cos(1.3 * time);
                 y = 5f * (float)Math.Sin(1 * time);

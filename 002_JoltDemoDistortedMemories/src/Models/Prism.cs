@@ -39,10 +39,10 @@ namespace Jolt.Demo.DistortedMemories.Models
 
             // A half-step rotation so that the flat edges, not the corners, sit at the angles of
             // CreateNormals.
-            var angelOffset = (float) Math.PI/sideCount;
+            var angleOffset = (float) Math.PI/sideCount;
             
             var side = angles
-                .Select(angle => Matrix.RotationZ(angle + angelOffset))
+                .Select(angle => Matrix.RotationZ(angle + angleOffset))
                 .SelectMany(matrix => Vector3.TransformCoordinate(triangle, ref matrix))
                 .ToArray();
             
@@ -53,7 +53,7 @@ namespace Jolt.Demo.DistortedMemories.Models
                 .Select(v => new Vector3(v.X, v.Y, -v.Z));
 
             var bodyside = angles
-                .Select(angle => Matrix.RotationZ(angle + angelOffset))
+                .Select(angle => Matrix.RotationZ(angle + angleOffset))
                 .SelectMany(matrix => Vector3.TransformCoordinate(rectangle, ref matrix))
                 .ToArray();
             

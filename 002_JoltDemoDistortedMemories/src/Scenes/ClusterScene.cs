@@ -39,7 +39,7 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 			var offsets = new[] { Matrix.Translation(1, 0, 0), Matrix.Translation(-1, 0, 0), };
 
 			// Converts beats to seconds at 138 BPM, e.g. beat 23 gives 60 * 23 / 138 = 10.
-			float time_dx = (float)(60 * beat / 138);
+			float time = (float)(60 * beat / 138);
 
 			var model = _broccoliModel;
 
@@ -54,7 +54,7 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 				context.InputAssembler.PrimitiveTopology = PrimitiveTopology.LineList;
 				context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(model.Buffer, model.VertexSize, 0));
 
-				ShaderConstants.World = model.CreateWorldMatrix(time_dx) * offsets[channel];
+				ShaderConstants.World = model.CreateWorldMatrix(time) * offsets[channel];
 				// A value of zero gives a black colour for that copy; values above 1 brighten it
 				// past the base colour.
 				ShaderConstants.Colors[0] = value * _colors[channel];

@@ -27,7 +27,7 @@ namespace Jolt.Data
         /// Wraps the unit square around the unit sphere: X runs around the Z axis, Y from the +Z
         /// pole to the -Z pole.
         /// </summary>
-        public VectorGrid TranformToSphere()
+        public VectorGrid TransformToSphere()
         {
             return Transform((x, y, v) =>
             {
@@ -76,7 +76,7 @@ namespace Jolt.Data
         /// <summary>
         /// Texture coordinates: the grid coordinates scaled to 0..1.
         /// </summary>
-        public VectorGrid CreateTexureGrid()
+        public VectorGrid CreateTextureGrid()
         {
             return new VectorGrid(Width, Height).Transform((x, y, v) => new Vector4(v.X, v.Y, 0, 0));
         }

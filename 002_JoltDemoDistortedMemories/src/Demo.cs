@@ -290,7 +290,7 @@ namespace Jolt.Demo.DistortedMemories
                     float x = 4f * (float)Math.Cos(0.01 * r);
                     float y = 4f * (float)Math.Sin(0.01 * r);
                     // The integer z is converted to float by the Vector4 constructor.
-                    int z = (35); // Light should always be at z=35
+                    int z = 35; // Light should always be at z=35
                     ShaderConstants.Lights[0] = new Vector4(x,y,z, 1f);
                 }
 

@@ -98,7 +98,6 @@ namespace Jolt.Demo.DistortedMemories
                 }
                 if (3136 <= row && row < 3200) // jolt country
                 {
-                    var a = Scalar.AntiLerp(3136, 3200, row);
                     g.DrawString("JOLT", largerfont, System.Drawing.Brushes.White, rect, format);
                 }
             }

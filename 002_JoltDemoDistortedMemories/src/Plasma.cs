@@ -24,8 +24,8 @@ namespace Jolt.Demo.DistortedMemories
 				// One sine period every 32 indices, scaled to 0.3 of 1..255, giving dark red
 				// values up to about 76.
 				var r = (int)((128 + 127 * Math.Sin(Math.PI / 2 * i / 8)) * .30f);
-				var g = (int)0;
-                var b = (int)0;
+				var g = 0;
+                var b = 0;
                 _palette[i] = Color.FromArgb(r, g, b);
             }
 

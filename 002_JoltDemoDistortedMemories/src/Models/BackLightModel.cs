@@ -37,9 +37,9 @@ namespace Jolt.Demo.DistortedMemories.Models
 			return System.Linq.Enumerable.Range(0, 20)
 				.Select(i => new[]
 				{
-					(float)random.NextFloat(),
-					(float)random.NextFloat(),
-					(float)random.NextFloat(),
+					random.NextFloat(),
+					random.NextFloat(),
+					random.NextFloat(),
 				})
 				.SelectMany(r => new[]
 				{

@@ -15,12 +15,9 @@ namespace Jolt.Demo.DistortedMemories.Models
 			var r = new Random(1415926535);
 			// Fixed seed makes the cloud identical every run; this seeds the first two levels
 			// below it via recursion.
-			var vs = GenerateTree(r, 0, 10, 1, Vector3.Zero, 0, 0, 0)
+			return GenerateTree(r, 0, 10, 1, Vector3.Zero, 0, 0, 0)
 				.Select(p => new PVertex { Position = new Vector4(p, 1) })
-				.ToArray()
-				;
-
-			return vs;
+				.ToArray();
 		}
 	
 		public IEnumerable<Vector3> GenerateTree(Random random, int level, float height, float startRadius, Vector3 bottom, float xa, float ya, float za)

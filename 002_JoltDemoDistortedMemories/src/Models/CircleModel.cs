@@ -67,16 +67,12 @@ namespace Jolt.Demo.DistortedMemories.Models
         {
             // Each z builds one segment of 1 to 4 pieces, and all their triangles are flattened
             // into a single array.
-            var head = Enumerable
+            return Enumerable
                 .Range(0, _count)
                 .Select(z => CreateSegment(z))
                 .SelectMany(segment => segment)
-                .SelectMany(block => block);
-
-            var answer = head
+                .SelectMany(block => block)
                 .ToArray();
-
-            return answer;
         }
 
         public static IEnumerable<IEnumerable<Vertex>> CreateSegment(int z)

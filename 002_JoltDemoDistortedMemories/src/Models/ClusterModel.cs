@@ -17,9 +17,9 @@ namespace Jolt.Demo.DistortedMemories.Models
             float defaultLength = 1, lon = 0, lat = 0, length = 0;
             for (int i = 0; i < count; ++i)
             {
-                lon += 0.1f * ((float)random.NextFloat() - 0.5f);
-                lat += 0.1f * ((float)random.NextFloat() - 0.5f);
-                length += 0.1f * ((float)random.NextFloat() - 0.5f);
+                lon += 0.1f * (random.NextFloat() - 0.5f);
+                lat += 0.1f * (random.NextFloat() - 0.5f);
+                length += 0.1f * (random.NextFloat() - 0.5f);
                 // Damping pulls the radius offset back toward zero so points stay near the unit
                 // sphere.
                 length *= 0.99f;

@@ -17,9 +17,7 @@ namespace Jolt.Demo.DistortedMemories.Models
         public override PVertex[] CreateVertices()
         {
             // A single vertex; its position comes only from the world matrix.
-            var answer = new[] { new PVertex() };
-
-            return answer;
+            return new[] { new PVertex() };
         }
 
         protected override InputLayout CreateInputLayout(ShaderSignature signature)

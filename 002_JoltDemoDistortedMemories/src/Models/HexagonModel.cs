@@ -146,7 +146,7 @@ namespace Jolt.Demo.DistortedMemories.Models
                                 W = 1,
                             },
                             Normal = new SlimDX.Vector4(normals[i], 0),
-                            TexCoord = new SlimDX.Vector4((float)x, (float)y, p0.Z, p0.Y),
+                            TexCoord = new SlimDX.Vector4(x, y, p0.Z, p0.Y),
                         });
                 })
                 .ToArray();

@@ -32,7 +32,7 @@ namespace Jolt.Demo.DistortedMemories.Models
                         // detail; for size 64 and h 1 the first pass adds at most 0.25 * 32 / 64 =
                         // 0.125.
                         map[x, y] = GetSquareMean(x, y, delta, size, map) +
-                            0.5f * h * delta * ((float)random.NextFloat() - 0.5f) / size;
+                            0.5f * h * delta * (random.NextFloat() - 0.5f) / size;
                     }
                 }
 
@@ -44,7 +44,7 @@ namespace Jolt.Demo.DistortedMemories.Models
                         // Edge midpoints on the rows already filled, averaging their four diamond
                         // neighbours with wrap-around.
                         map[x, y] = GetDiamondMean(x, y, delta, size, map) +
-                            0.5f * h * delta * ((float)random.NextFloat() - 0.5f) / size;
+                            0.5f * h * delta * (random.NextFloat() - 0.5f) / size;
                     }
                 }
                 
@@ -55,7 +55,7 @@ namespace Jolt.Demo.DistortedMemories.Models
                     for (int x = 0; x < size; x += delta)
                     {
                         map[x, y] = GetDiamondMean(x, y, delta, size, map) +
-                            0.5f * h * delta * ((float)random.NextFloat() - 0.5f) / size;
+                            0.5f * h * delta * (random.NextFloat() - 0.5f) / size;
                     }
                 }
             }

@@ -149,7 +149,7 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 				// for this card.
 				planePass.Apply(context);
 
-				((ModelBase<PTVertex>)_textureModels[key]).Draw(context, planePass);
+				_textureModels[key].Draw(context, planePass);
 
 			}
 

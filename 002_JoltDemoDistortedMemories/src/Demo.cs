@@ -175,9 +175,9 @@ namespace Jolt.Demo.DistortedMemories
             // The blur targets are 1920/16 by 1080/16, which is 120 by 67 with integer division.
             // The base target uses the same sample description as the depth buffer so both can be
             // bound together.
-            RenderTarget baseTarget = Disposer.Add(new RenderTarget(1920, 1080, msaa.Count, msaa.Quality)),
-                         blurTarget0 = Disposer.Add(new RenderTarget(1920/16,1080/16,1,0)),
-                         blurTarget1 = Disposer.Add(new RenderTarget(1920/16,1080/16,1,0));
+            RenderTarget baseTarget = Disposer.Add(new RenderTarget(bufferWidth, bufferHeight, msaa.Count, msaa.Quality)),
+                         blurTarget0 = Disposer.Add(new RenderTarget(bufferWidth/16,bufferHeight/16,1,0)),
+                         blurTarget1 = Disposer.Add(new RenderTarget(bufferWidth/16,bufferHeight/16,1,0));
 
             //Start with the preintro
             var PreIntroScene = Disposer.Add(new PreIntroScene().Init());

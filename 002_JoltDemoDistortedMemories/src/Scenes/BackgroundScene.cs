@@ -42,7 +42,7 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 			pass.Apply(context);
 			context.Draw(_model.VertexCount, 0);
 
-			// Second pass applied after drawing, likely to restore state for the next scene.
+			// The second pass, applied after drawing, restores state for the next scene.
 			var postPass = _effect.GetTechniqueByIndex(0).GetPassByIndex(1);
 			postPass.Apply(context);	
 		}

@@ -46,8 +46,8 @@ namespace Jolt.Demo.DistortedMemories.Scenes
 
 			context.Draw(model.VertexCount, 0);
 
-			// Pass 1 is applied after the draw, presumably to reset state that pass 0 set before
-			// the next scene draws.
+			// Pass 1 is applied after the draw to reset state that pass 0 set before the next
+			// scene draws.
 			var p2 = e.GetTechniqueByIndex(0).GetPassByIndex(1);
 			p2.Apply(context);
 		}
